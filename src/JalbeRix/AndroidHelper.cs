@@ -31,6 +31,11 @@ namespace JalbeRix
                 _JavaPlatformObject.Call("SetPlatformListener", null);
             }
         }
+
+        public void SendMsgToPlatform(int cmdCode, string jsonData)
+        {
+            _JavaPlatformObject.Call("SendMsgToPlatform", cmdCode, jsonData);
+        }
     }
 
     public class AndroidAdapter : AndroidJavaProxy

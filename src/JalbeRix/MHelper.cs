@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Ixlarel.Asset;
-using Ixlarel.Net;
-using Ixlarel.Serialize;
 using UnityEngine;
 using System;
 using LuaInterface;
@@ -10,13 +7,12 @@ using System.Numerics;
 using System.Text;
 using FairyGUI;
 using UnityEngine.Networking;
-using Debugger;
 using Random = UnityEngine.Random;
-using PickImage;
-using IxlaRel.Core.Gesture.Scripts;
+using Vector2 = UnityEngine.Vector2;
+using Vector3 = UnityEngine.Vector3;
+using Quaternion = UnityEngine.Quaternion;
 using System.Security.Cryptography;
 using UnityEngine.UI;
-using Bright.Serialization;
 
 namespace JalbeRix
 {

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using JalbeRix;
 using LuaInterface;
 using System;
-using CString;
 
 namespace JalbeRix
 {

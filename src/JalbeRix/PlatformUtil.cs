@@ -46,6 +46,10 @@ namespace JalbeRix
         //lua代码
         public void SendMsgToPlatform(int cmdCode,string jsonData)
         {
+            if (_PlatFormHandler != null)
+            {
+                _PlatFormHandler.SendMsgToPlatform(cmdCode, jsonData);
+            }
         }
 
         //工具入口

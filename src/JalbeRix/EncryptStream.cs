@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace JalbeRix
+{
+    /// <summary>
+    /// A FileStream whose bytes are XORed with the Cryptor key by file position, so seeking still
+    /// works. Reading and writing are the same operation.
+    /// </summary>
+    public class EncryptStream : FileStream
+    {
+        private static readonly byte[] _Key = Encoding.UTF8.GetBytes("luckyprg");
+
+        public EncryptStream(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize, bool useAsync)
+            : base(path, mode, access, share, bufferSize, useAsync)
+        {
+        }
+
+        private static void Xor(Span<byte> bytes, long position)
+        {
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                bytes[i] ^= _Key[(position + i) % _Key.Length];
+            }
+        }
+
+        public override int Read(byte[] array, int offset, int count)
+        {
+            return Read(array.AsSpan(offset, count));
+        }
+
+        public override int Read(Span<byte> buffer)
+        {
+            long position = Position;
+            int read = base.Read(buffer);
+            Xor(buffer.Slice(0, read), position);
+            return read;
+        }
+
+        public override int ReadByte()
+        {
+            byte[] one = new byte[1];
+            return Read(one, 0, 1) == 1 ? one[0] : -1;
+        }
+
+        public override void Write(byte[] array, int offset, int count)
+        {
+            Write(new ReadOnlySpan<byte>(array, offset, count));
+        }
+
+        public override void Write(ReadOnlySpan<byte> buffer)
+        {
+            byte[] copy = buffer.ToArray();
+            Xor(copy, Position);
+            base.Write(copy);
+        }
+
+        public override void CopyTo(Stream destination, int bufferSize)
+        {
+            byte[] buffer = new byte[bufferSize];
+            int read;
+            while ((read = Read(buffer, 0, buffer.Length)) > 0)
+            {
+                destination.Write(buffer, 0, read);
+            }
+        }
+    }
+}
