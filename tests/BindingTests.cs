@@ -19,6 +19,7 @@ namespace Game.Tests
         [Fact]
         public void UtilFuncFromLua()
         {
+            Game.Boot();
             GameObject go = new GameObject("root");
             go.AddComponent<Button>();
             GameObject a = new GameObject("a");
