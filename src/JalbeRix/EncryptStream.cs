@@ -27,14 +27,17 @@ namespace JalbeRix
 
         public override int Read(byte[] array, int offset, int count)
         {
-            return Read(array.AsSpan(offset, count));
+            long position = Position;
+            int read = base.Read(array, offset, count);
+            Xor(array.AsSpan(offset, read), position);
+            return read;
         }
 
         public override int Read(Span<byte> buffer)
         {
-            long position = Position;
-            int read = base.Read(buffer);
-            Xor(buffer.Slice(0, read), position);
+            byte[] array = new byte[buffer.Length];
+            int read = Read(array, 0, array.Length);
+            array.AsSpan(0, read).CopyTo(buffer);
             return read;
         }
 
@@ -46,14 +49,14 @@ namespace JalbeRix
 
         public override void Write(byte[] array, int offset, int count)
         {
-            Write(new ReadOnlySpan<byte>(array, offset, count));
+            byte[] copy = array.AsSpan(offset, count).ToArray();
+            Xor(copy, Position);
+            base.Write(copy, 0, count);
         }
 
         public override void Write(ReadOnlySpan<byte> buffer)
         {
-            byte[] copy = buffer.ToArray();
-            Xor(copy, Position);
-            base.Write(copy);
+            Write(buffer.ToArray(), 0, buffer.Length);
         }
 
         public override void CopyTo(Stream destination, int bufferSize)
