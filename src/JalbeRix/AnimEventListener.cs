@@ -201,7 +201,7 @@ namespace JalbeRix
             }
 
             var evt = new AnimationEvent();
-            evt.time = clip.length;
+            evt.time = time;
             evt.functionName = "OnAnimEvent";
             evt.stringParameter = animEventName;
             eventsMap[animEventName] = eventParam;

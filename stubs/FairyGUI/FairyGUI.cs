@@ -106,6 +106,11 @@ namespace FairyGUI
             child.parent = null;
         }
 
+        public GObject GetChildAt(int index)
+        {
+            return children[index];
+        }
+
         public GObject GetChild(string childName)
         {
             return children.Find(c => c.name == childName);
