@@ -158,7 +158,7 @@ return wrap, class, setmetatable({}, {__mode = 'v'})
         /// <summary>Collects an object's userdata: the translator forgets it.</summary>
         private int Collect(IntPtr L)
         {
-            int id = System.Runtime.InteropServices.Marshal.ReadInt32(lua.ToUserData(1));
+            int id = System.Runtime.InteropServices.Marshal.ReadInt32(Lua.FromIntPtr(L).ToUserData(1));
             if (objects.Remove(id, out object obj) && ids.TryGetValue(obj, out int current) && current == id)
             {
                 ids.Remove(obj);
