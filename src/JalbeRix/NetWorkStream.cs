@@ -17,11 +17,6 @@ namespace JalbeRix
             set { _Stream.Position = value; }
         }
 
-        public long Length
-        {
-            get { return _Stream.Length; }
-        }
-
         public byte[] ToArray()
         {
             return _Stream.ToArray();

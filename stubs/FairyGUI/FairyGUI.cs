@@ -156,19 +156,15 @@ namespace FairyGUI
             owner.transitions.Add(this);
         }
 
-        public bool playing { get; private set; }
-
         public void Play(PlayCompleteCallback onComplete)
         {
             this.onComplete = onComplete;
             elapsed = 0f;
-            playing = true;
             TweenDriver.Instance.transitions.Add(this);
         }
 
         public void Stop()
         {
-            playing = false;
             TweenDriver.Instance.transitions.Remove(this);
         }
 
@@ -186,7 +182,6 @@ namespace FairyGUI
     public enum ObjectType
     {
         Component,
-        Text,
         Loader,
     }
 
@@ -211,8 +206,6 @@ namespace FairyGUI
             {
                 case ObjectType.Loader:
                     return loaderType != null ? (GObject)Activator.CreateInstance(loaderType) : new GLoader();
-                case ObjectType.Text:
-                    return new GTextField();
                 default:
                     return new GComponent();
             }

@@ -6,7 +6,7 @@ using KeraLua;
 
 namespace LuaInterface
 {
-    public class LuaState : IDisposable
+    public class LuaState
     {
         private static readonly Dictionary<IntPtr, LuaState> states = new Dictionary<IntPtr, LuaState>();
 
@@ -313,12 +313,6 @@ return wrap, class, setmetatable({}, {__mode = 'v'})
                 lua.SetField(-2, name);
                 lua.Pop(1);
             }
-        }
-
-        public void Dispose()
-        {
-            states.Remove(lua.Handle);
-            lua.Close();
         }
     }
 }

@@ -172,10 +172,6 @@ namespace UnityEngine
             {
                 string path = url.StartsWith("file://") ? url.Substring(7) : url;
                 task = Task.FromResult(File.Exists(path) ? File.ReadAllBytes(path) : null);
-                if (task.Result == null)
-                {
-                    error = "Cannot open " + path;
-                }
             }
         }
 
@@ -184,22 +180,11 @@ namespace UnityEngine
             get { return task.IsCompleted; }
         }
 
-        public string error { get; private set; }
-
         public byte[] bytes
         {
             get
             {
-                if (!task.IsCompleted)
-                {
-                    return new byte[0];
-                }
-                if (task.IsFaulted)
-                {
-                    error = task.Exception.InnerException.Message;
-                    return new byte[0];
-                }
-                return task.Result ?? new byte[0];
+                return task.IsCompletedSuccessfully && task.Result != null ? task.Result : new byte[0];
             }
         }
 

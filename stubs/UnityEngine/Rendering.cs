@@ -208,7 +208,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider.transform; } }
     }
@@ -241,7 +240,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best)
                 {
                     best = t;
-                    hitInfo = new RaycastHit { collider = s, distance = t, point = ray.origin + ray.direction * t };
+                    hitInfo = new RaycastHit { collider = s, distance = t };
                 }
             }
             return hitInfo.collider != null;

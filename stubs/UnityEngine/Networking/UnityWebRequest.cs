@@ -28,13 +28,9 @@ namespace UnityEngine.Networking
         public byte[] sectionData { get; private set; }
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal HttpContent content;
-
-        public void Dispose()
-        {
-        }
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -45,17 +41,13 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] bytes = new byte[0];
 
         public string text
         {
             get { return Encoding.UTF8.GetString(bytes); }
-        }
-
-        public void Dispose()
-        {
         }
     }
 
