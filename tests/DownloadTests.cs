@@ -54,6 +54,9 @@ namespace Game.Tests
                 manager.AddDownload(missing, server.Url + "/files/nope");
                 Game.Until(() => Log().Contains("fail " + missing + " 404"));
                 Assert.False(File.Exists(missing));
+                string bad = Path.Combine(Game.TempDir(), "bad");
+                manager.AddDownload(bad, "not a url");
+                Game.Until(() => Log().Contains("fail " + bad + " 0"));
 
                 GameLuaWrappers.UnBindDownHandler();
                 server.Files["late"] = new byte[] { 1, 2, 3 };

@@ -14,7 +14,7 @@ namespace Game.Tests
     public class NetWorkTests
     {
         private const ulong Login = 0x0101010000000003UL;
-        private const ulong Score = 0x0102010700000004UL;
+        private const ulong Score = 0x0102010705000005UL;
         private const ulong GameRoot = 0x0201010000000003UL;
 
         private static NetWorkManager Manager
@@ -87,13 +87,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFourFieldRuleIsReadThroughItsParentsSubHeadByte()
+        public void AFiveFieldRuleIsReadThroughItsParentsSubHeadBytes()
         {
             using (TcpClient server = Connect(out LuaTable net))
             {
                 Assert.True(GameLuaWrappers.BindRecvTable((LuaTable)net["gameRoot"], 0x0102010000000003UL));
-                Write(server, new byte[] { 1, 2, 1 }, new byte[] { 7 }.Concat(BitConverter.GetBytes(99u)).Concat(new byte[] { 1 }).ToArray());
+                Write(server, new byte[] { 1, 2, 1 }, new byte[] { 7, 6 });
+                Write(server, new byte[] { 1, 2, 1 }, new byte[] { 7, 5 }.Concat(BitConverter.GetBytes(99u)).Concat(new byte[] { 1 }).ToArray());
                 Game.Until(() => net["last"] != null);
+                Assert.True(Game.Logged("No rule find Next RootID=1,MainID=2,SubID=1,param=6"));
+                Assert.Equal(new object[] { "start,end", true }, Game.Call(Game.Module("tests.net"), "delivered", "score"));
                 LuaTable score = (LuaTable)net["score"];
                 Assert.Equal(99L, score["score"]);
                 Assert.Equal(true, score["ok"]);

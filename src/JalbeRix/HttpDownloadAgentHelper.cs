@@ -42,7 +42,7 @@ namespace JalbeRix
                     DownloadAgentHelperComplete?.Invoke(this, new DownloadAgentHelperCompleteEventArgs(bytes.Length));
                 }
             }
-            catch (Exception e) when (e is HttpRequestException || e is IOException || e is JalbeRixException || e is UnauthorizedAccessException)
+            catch (Exception e)
             {
                 DownloadAgentHelperError?.Invoke(this, new DownloadAgentHelperErrorEventArgs(code, e.Message));
             }

@@ -136,7 +136,7 @@ namespace JalbeRix
                         Packets.Enqueue(NetWorkPacket.FromBytes(data));
                     }
                 }
-                catch (Exception e) when (e is IOException || e is SocketException || e is EndOfStreamException || e is ObjectDisposedException || e is InvalidOperationException)
+                catch (Exception e)
                 {
                     if (_Client.Client != null)
                     {

@@ -516,10 +516,9 @@ namespace JalbeRix
 
             // Each HasNext rule takes one body byte as its next field, e.g. key {1,2,3,4} with
             // byte 7 becomes {1,2,3,4,7}.
+            packet.Stream.Position = 0;
             while (rule.HasNext)
             {
-                packet.Stream.Position = 0;
-
                 byte nextSubHead = packet.Stream.ReadUChar();
 
                 packet.Head.AddParam(nextSubHead);
@@ -535,7 +534,7 @@ namespace JalbeRix
                         , packet.Head[2]
                         , nextSubHead));
 
-                    break;
+                    return;
                 }
             }
 
