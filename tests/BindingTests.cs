@@ -48,6 +48,7 @@ namespace Game.Tests
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", r["md5"]);
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", r["md5file"]);
             Assert.Equal(Application.streamingAssetsPath + "/", r["content"]);
+            Assert.Contains("field or property DataPath is read-only", (string)r["readOnly"]);
             Assert.Equal(Application.persistentDataPath + "/", r["data"]);
             Assert.Same(b, r["childOfGo"]);
             Assert.Same(b, r["childOfTrans"]);

@@ -102,7 +102,7 @@ namespace Game.Tests
             Assert.Equal(source.GetPixels32(), loaded.GetPixels32());
 
             Camera camera = MainCamera();
-            camera.backgroundColor = new Color(0f, 1f, 0f, 1f);
+            camera.backgroundColor = new Color(0f, 1f, 0f, 0f);
             Texture2D shot = GameLuaWrappers.CaptureCamera(camera, new Rect(0, 0, 4, 3), Path.Combine(dir, "cam.png"));
             Assert.Equal(new Color32(0, 255, 0, 255), (Color32)shot.GetPixel(3, 2));
             Texture2D reread = new Texture2D(0, 0);
@@ -111,7 +111,7 @@ namespace Game.Tests
             Assert.Equal(new Color32(0, 255, 0, 255), (Color32)reread.GetPixel(0, 0));
             Assert.Null(camera.targetTexture);
 
-            camera.Render();
+            Player.Step();
             Assert.Equal(new Color32(0, 255, 0, 255), (Color32)GameLuaWrappers.CaptureScreenWithRect(new Rect(10, 10, 2, 2), "x").GetPixel(1, 1));
 
             RenderTexture rt = new RenderTexture(3, 3, 0);

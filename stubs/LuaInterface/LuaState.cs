@@ -30,9 +30,9 @@ local function lookup(m, o, k)
     m = rawget(m, '.base')
   end
 end
-local function setter(m, k)
+local function setter(m, k, f)
   while m do
-    local s = rawget(m, '.set')
+    local s = rawget(m, f or '.set')
     s = s and s[k]
     if s then return s end
     m = rawget(m, '.base')
@@ -40,7 +40,12 @@ local function setter(m, k)
 end
 local static = {
   __index = function(t, k) return lookup(t, t, k) end,
-  __newindex = function(t, k, v) local s = setter(t, k) if s then s(t, v) else rawset(t, k, v) end end,
+  __newindex = function(t, k, v)
+    local s = setter(t, k)
+    if s then s(t, v)
+    elseif setter(t, k, '.get') then error('field or property ' .. k .. ' is read-only', 2)
+    else rawset(t, k, v) end
+  end,
 }
 local function class(m, name, base)
   m['.name'], m['.get'], m['.set'], m['.base'] = name, {}, {}, base

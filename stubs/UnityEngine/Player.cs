@@ -11,7 +11,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// The player loop: Step() runs one frame (Start, FixedUpdate, Update, animation, coroutines,
-    /// OnGUI, then the frame's Destroy calls); Run(maxFrames) steps until Application.Quit().
+    /// OnGUI, the frame's Destroy calls, then the cameras that draw the screen); Run(maxFrames)
+    /// steps until Application.Quit().
     /// </summary>
     public static class Player
     {
@@ -59,6 +60,10 @@ namespace UnityEngine
                 Send(b, "OnGUI");
             }
             DestroyPending();
+            foreach (Camera c in all.OfType<Camera>().Where(c => !c.destroyed && c.enabled && c.targetTexture == null).ToList())
+            {
+                c.Render();
+            }
             frameCount++;
         }
 

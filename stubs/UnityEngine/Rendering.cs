@@ -49,8 +49,11 @@ namespace UnityEngine
             Resize(width, height);
         }
 
+        private readonly TextureFormat format = TextureFormat.ARGB32;
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
         {
+            format = textureFormat;
         }
 
         public Color GetPixel(int x, int y)
@@ -68,7 +71,7 @@ namespace UnityEngine
             Array.Copy(colors, pixels, pixels.Length);
         }
 
-        /// <summary>Copies a rect of the active render texture (the screen when none is active) to (destX, destY).</summary>
+        /// <summary>Copies a rect of the active render texture (the screen when none is active) to (destX, destY); an RGB24 texture keeps no alpha.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             RenderTexture src = RenderTexture.active ?? RenderTexture.screen;
@@ -84,7 +87,9 @@ namespace UnityEngine
                     int sy = (int)source.y + y;
                     if (sx < src.width && sy < src.height && destX + x < width && destY + y < height)
                     {
-                        pixels[(destY + y) * width + destX + x] = src.pixels[sy * src.width + sx];
+                        Color32 c = src.pixels[sy * src.width + sx];
+                        c.a = format == TextureFormat.RGB24 ? (byte)255 : c.a;
+                        pixels[(destY + y) * width + destX + x] = c;
                     }
                 }
             }
@@ -334,6 +339,7 @@ namespace UnityEngine
         private readonly Vector3[] ikPositions = new Vector3[4];
         private AnimationClip playing;
         private float clipTime;
+        private bool fromStart;
 
         public RuntimeAnimatorController runtimeAnimatorController = new RuntimeAnimatorController();
 
@@ -341,13 +347,15 @@ namespace UnityEngine
         {
             playing = runtimeAnimatorController.animationClips.FirstOrDefault(c => c.name == stateName);
             clipTime = 0f;
+            fromStart = true;
         }
 
         internal void Advance(float dt)
         {
             if (playing != null)
             {
-                float from = clipTime;
+                float from = fromStart ? -1f : clipTime;
+                fromStart = false;
                 clipTime = Math.Min(clipTime + dt, playing.length);
                 foreach (AnimationEvent evt in playing.events.Where(e => e.time > from && e.time <= clipTime).ToList())
                 {

@@ -166,7 +166,7 @@ namespace UnityEngine.Networking
                     result = Result.ConnectionError;
                     error = "Request timeout";
                 }
-                catch (HttpRequestException e)
+                catch (Exception e)
                 {
                     result = Result.ConnectionError;
                     error = e.Message;

@@ -8,6 +8,7 @@ function M.util(go, trans, file)
     r.rand, r.uid = U.Random(1, 2), U.Uid("item_42")
     r.time, r.timestr = U.GetTime(), U.GetTimeStr()
     r.md5, r.md5file = U.md5("abc"), U.md5file(file)
+    r.readOnly = select(2, pcall(function() U.DataPath = "x" end))
     r.content, r.data = U.AppContentPath(), U.DataPath
     r.childOfGo, r.childOfTrans = U.Child(go, "a/b"), U.Child(trans, "b")
     r.peer, r.noPeer = U.Peer(trans, "sibling"), U.Peer(go, "missing")
