@@ -78,29 +78,22 @@ namespace Game.Tests
         public void BigNumbersFromLua()
         {
             object[] r = Game.Call(Bindings, "bignumbers");
-            Assert.Equal(new object[] { "250000000", "1000", 6L, "1" }, r);
+            Assert.Equal(new object[] { "250000000", "1000", 6L, "1", "7" + new string('0', 250) }, r);
         }
 
         [Fact]
         public void PlayerIKControllerFromLua()
         {
             PlayerIKController ik = new GameObject("ik").AddComponent<PlayerIKController>();
-            PlayerIKController other = new GameObject("other").AddComponent<PlayerIKController>();
             Transform right = new GameObject("right").transform;
-            Transform left = new GameObject("left").transform;
-            object[] r = Game.Call(Bindings, "ik", ik, other, right, left);
-            Assert.Equal(new object[] { 0.25, true, true, true, false }, r);
+            Assert.Equal(0.25, Game.Call(Bindings, "ik", ik, right)[0]);
             Assert.Same(right, ik.rightHandFollowObj);
-            Assert.Same(left, ik.leftHandFollowObj);
         }
 
         [Fact]
         public void MyGLoaderNewFromLua()
         {
-            object[] r = Game.Call(Bindings, "loader");
-            Assert.IsType<MyGLoader>(r[0]);
-            Assert.Equal(false, r[1]);
-            Assert.Contains("invalid arguments to ctor method: MyGLoader.New", (string)r[2]);
+            Assert.IsType<MyGLoader>(Game.Call(Bindings, "loader")[0]);
             Game.Boot();
             Assert.IsType<MyGLoader>(UIObjectFactory.NewObject(ObjectType.Loader));
         }

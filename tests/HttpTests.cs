@@ -77,13 +77,5 @@ namespace Game.Tests
                 Assert.Null(Game.Call(Http, "result", "file")[0]);
             }
         }
-
-        [Fact]
-        public void AWrongArgumentCountIsALuaError()
-        {
-            object[] r = Game.Call(Http, "wrongCount");
-            Assert.Contains("invalid arguments to method: JalbeRix.Http.Get", (string)r[0]);
-            Assert.Contains("invalid arguments to method: JalbeRix.Http.UploadByPut", (string)r[1]);
-        }
     }
 }

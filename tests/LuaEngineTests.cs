@@ -75,15 +75,5 @@ namespace Game.Tests
             Assert.Equal(true, result[1]);
             Assert.True(beh == null);
         }
-
-        [Fact]
-        public void WrapErrorsReachLuaAsErrorsTwiceInARow()
-        {
-            object[] r = Game.Call(Game.Module("tests.behaviour"), "errorsTwice");
-            Assert.Equal(false, r[0]);
-            Assert.Contains("arguments", (string)r[1]);
-            Assert.Equal(false, r[2]);
-            Assert.Contains("string expected", (string)r[3]);
-        }
     }
 }

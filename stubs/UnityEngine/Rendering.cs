@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGB24 = 3,
-        RGBA32 = 4,
         ARGB32 = 5,
     }
 
@@ -49,7 +48,7 @@ namespace UnityEngine
             Resize(width, height);
         }
 
-        private readonly TextureFormat format = TextureFormat.ARGB32;
+        private readonly TextureFormat format;
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
         {
@@ -201,13 +200,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
-
-        internal Vector3 WorldCenter
-        {
-            get { return transform.TransformPoint(center); }
-        }
     }
 
     public struct RaycastHit
@@ -230,7 +223,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (SphereCollider s in Spheres(layerMask))
             {
-                Vector3 oc = ray.origin - s.WorldCenter;
+                Vector3 oc = ray.origin - s.transform.position;
                 float b = Vector3.Dot(oc, ray.direction);
                 float disc = b * b - (Vector3.Dot(oc, oc) - s.radius * s.radius);
                 if (disc < 0)
@@ -253,7 +246,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
-            return Spheres(layerMask).Where(s => Vector3.Distance(s.WorldCenter, position) <= radius + s.radius).ToArray<Collider>();
+            return Spheres(layerMask).Where(s => Vector3.Distance(s.transform.position, position) <= radius + s.radius).ToArray<Collider>();
         }
     }
 
@@ -326,8 +319,6 @@ namespace UnityEngine
 
     public enum AvatarIKGoal
     {
-        LeftFoot = 0,
-        RightFoot = 1,
         LeftHand = 2,
         RightHand = 3,
     }

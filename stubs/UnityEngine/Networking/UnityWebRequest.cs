@@ -63,8 +63,7 @@ namespace UnityEngine.Networking
     {
         public enum Result
         {
-            InProgress,
-            Success,
+            Success = 1,
             ConnectionError,
             ProtocolError,
         }
@@ -130,7 +129,6 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            result = Result.InProgress;
             task = Send();
             return new UnityWebRequestAsyncOperation { done = () => isDone };
         }

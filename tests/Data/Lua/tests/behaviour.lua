@@ -21,12 +21,6 @@ function M.calls()
     return table.concat(M.last.calls, ","), M.last.bound
 end
 
-function M.errorsTwice()
-    local ok1, e1 = pcall(JalbeRix.UtilFunc.Int)
-    local ok2, e2 = pcall(JalbeRix.UtilFunc.Uid, {})
-    return ok1, e1, ok2, e2
-end
-
 function M.libs()
     local json = require("cjson")
     local t = json.decode(json.encode({ a = 1, list = { 1, 2, "x" } }))

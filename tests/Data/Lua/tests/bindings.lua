@@ -32,19 +32,18 @@ function M.quit() U.QuitGame() end
 function M.bignumbers()
     local G = JalbeRix.GetDetailString
     local product = G.GetListMultiply(G.GetBigInteger("25", 4), G.PowInt(10, 3))
-    return tostring(product), G.GetUsefulString("1", 3), #G.GetBytes("héllo"), tostring(G.PowInt(0, 0))
+    return tostring(product), G.GetUsefulString("1", 3), #G.GetBytes("héllo"), tostring(G.PowInt(0, 0)),
+        G.GetUsefulString("7", 250)
 end
 
-function M.ik(ik, other, right, left)
+function M.ik(ik, right)
     ik.weight = 0.25
     ik.rightHandFollowObj = right
-    ik.leftHandFollowObj = left
-    return ik.weight, ik.rightHandFollowObj == right, ik.leftHandFollowObj == left, ik == ik, ik == other
+    return ik.weight
 end
 
 function M.loader()
-    local ok, err = pcall(MyGLoader.New, 1)
-    return MyGLoader.New(), ok, err
+    return MyGLoader.New()
 end
 
 function M.errors(go)

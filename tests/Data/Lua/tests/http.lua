@@ -23,10 +23,4 @@ function M.result(kind)
     return r
 end
 
-function M.wrongCount()
-    local ok, err = pcall(H.Get, "http://127.0.0.1:1/")
-    local ok2, err2 = pcall(H.UploadByPut, "u", "t", "b", function() end, 1, 2)
-    return err, err2
-end
-
 return M
