@@ -43,12 +43,12 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        private readonly TextureFormat format;
+
         public Texture2D(int width, int height)
         {
             Resize(width, height);
         }
-
-        private readonly TextureFormat format;
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
         {
@@ -87,7 +87,10 @@ namespace UnityEngine
                     if (sx < src.width && sy < src.height && destX + x < width && destY + y < height)
                     {
                         Color32 c = src.pixels[sy * src.width + sx];
-                        c.a = format == TextureFormat.RGB24 ? (byte)255 : c.a;
+                        if (format == TextureFormat.RGB24)
+                        {
+                            c.a = 255;
+                        }
                         pixels[(destY + y) * width + destX + x] = c;
                     }
                 }
