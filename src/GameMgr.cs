@@ -11,6 +11,7 @@ public class GameMgr : MonoBehaviour {
    private JalbeRix.NetWorkManager _NetMgr;
    private static GameMgr _instance = null;
    private static int sNumThreads;
+   private static float sTime;
    public static int sMaxThreads = 4;
    public static GameMgr Instance { get { return _instance; } }
 	public LuaEngine GetLuaEnginey()
@@ -59,6 +60,7 @@ public class GameMgr : MonoBehaviour {
    {
        // The managers tick before the queued main-thread callbacks, so callbacks queued this frame
        // see state that has already been updated.
+       sTime = Time.time;
        JalbeRix.JalbeRixEntry.Update(Time.deltaTime, Time.unscaledDeltaTime);
        ThreadUtilUpdate(Time.deltaTime);
        Input.GetKeyDown(KeyCode.Return);
@@ -106,7 +108,8 @@ public class GameMgr : MonoBehaviour {
 
     /// <summary>
     /// Any nonzero time, including a negative one, goes to the delayed list, keyed against
-    /// Time.time. Instance must already exist, or this throws.
+    /// Time.time as of this frame's Update, so worker threads can queue too. Instance must already
+    /// exist, or this throws.
     /// </summary>
     public static void QueueOnMainThread(Action<object> taction, object tparam, float time)
     {
@@ -114,7 +117,7 @@ public class GameMgr : MonoBehaviour {
         {
             lock (Instance._delayed)
             {
-                Instance._delayed.Add(new DelayedQueueItem { time = Time.time + time, action = taction, param = tparam});
+                Instance._delayed.Add(new DelayedQueueItem { time = sTime + time, action = taction, param = tparam});
             }
         }
         else
@@ -127,17 +130,16 @@ public class GameMgr : MonoBehaviour {
     }
 
     /// <summary>
-    /// This blocks the calling thread in 100 ms steps while sMaxThreads jobs are running. The check
-    /// and the increment are separate steps, so two callers can pass together. The method always
-    /// returns null.
+    /// This blocks the calling thread in 100 ms steps while sMaxThreads jobs are running. A slot
+    /// is taken only if the count is still the one checked. The method always returns null.
     /// </summary>
     public static Thread RunAsync(Action a)
     {
-        while (sNumThreads >=  sMaxThreads)
+        int running;
+        while ((running = sNumThreads) >=  sMaxThreads || Interlocked.CompareExchange(ref sNumThreads, running + 1, running) != running)
         {
             Thread.Sleep(100);
         }
-        Interlocked.Increment(ref sNumThreads);
         ThreadPool.QueueUserWorkItem(RunAction, a);
         return null;
     }

@@ -48,7 +48,6 @@ public class LuaEngine : LuaClient
         // than opened as a raw file.
         Stream fs = new EncryptStream(bigFile, FileMode.Open, FileAccess.Read, FileShare.None, 4096, false);
         AssetBundle luaBundle = AssetBundle.LoadFromStream(fs);
-        fs.Close();
         List<string> luafiles = new List<string>(((AssetBundleManifest)luaBundle.LoadAsset("AssetBundleManifest")).GetAllAssetBundles());
         for (int i = 0; i < luafiles.Count; i++)
         {
@@ -57,6 +56,8 @@ public class LuaEngine : LuaClient
             CopyFile(path + ".manifest", dstPath);
         }
         luaBundle.Unload(true);
+        // The stream stays open while the bundle is loaded from it.
+        fs.Close();
     }
 
     protected void CopyFile(string srcDir, string tgtDir)

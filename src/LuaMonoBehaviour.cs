@@ -28,6 +28,8 @@ public class LuaMonoBehaviour : MonoBehaviour
         GameObject obj = new GameObject(name);
         LuaMonoBehaviour beh = obj.AddComponent<LuaMonoBehaviour>();
         beh.BindLua(table);
+        // AddComponent sent OnEnable before the table was bound.
+        beh.OnEnable();
         return beh;
     }
 	protected  virtual void Awake()
@@ -83,13 +85,17 @@ public class LuaMonoBehaviour : MonoBehaviour
         // OnDestroy in Lua runs first, while the table and its functions are still alive.
         CallLuaFunction(_DestroyFunc, _LuaTable);
 
-        // Only these five functions are released. The Update, GUI and application handlers are not
-        // disposed here.
         DisposeLuaFunction(_AwakeFunc);
         DisposeLuaFunction(_StartFunc);
         DisposeLuaFunction(_EnableFunc);
         DisposeLuaFunction(_DisableFunc);
         DisposeLuaFunction(_DestroyFunc);
+        DisposeLuaFunction(_UpdateFunc);
+        DisposeLuaFunction(_FixedUpdateFunc);
+        DisposeLuaFunction(_GuiFunc);
+        DisposeLuaFunction(_ApplicationFocusFunc);
+        DisposeLuaFunction(_ApplicationPauseFunc);
+        DisposeLuaFunction(_ApplicationQuitFunc);
 
         if (_LuaTable != null)
         {

@@ -82,6 +82,9 @@ namespace Game.Tests
             listener.RemoveEvent("run");
             Play(animator, fired, 0.2f);
             Assert.Empty(fired);
+            Assert.True(listener.AddEvent1("run", 0.05f, () => fired.Add("again")));
+            Play(animator, fired, 0.2f);
+            Assert.Equal(new[] { "again" }, fired);
         }
 
         [Fact]
@@ -111,8 +114,9 @@ namespace Game.Tests
             Game.Until(() => AllHidden(parent));
             manager.Clear(0.5f);
             Assert.Equal(1, parent.numChildren);
+            manager.CreateAttackNumberNode(0, 0, 10, 1, "-2");
             manager.Destroy();
-            Assert.Equal(0, parent.numChildren);
+            Game.Until(() => parent.numChildren == 0);
         }
 
         private static bool AllHidden(GComponent parent)
@@ -163,6 +167,7 @@ namespace Game.Tests
             Assert.False(helper.IsPlaying());
             Assert.Equal(0.5f, b.time);
             helper.Replay();
+            a.Simulate(0.5f);
             Assert.True(helper.IsPlaying());
             Assert.Equal(0f, b.time);
             helper.SetScale(2, 2, 2);

@@ -110,7 +110,9 @@ namespace Game.Tests
             Assert.Null(camera.targetTexture);
 
             Player.Step();
-            Assert.Equal(new Color32(0, 255, 0, 255), (Color32)GameLuaWrappers.CaptureScreenWithRect(new Rect(10, 10, 2, 2), "x").GetPixel(1, 1));
+            Assert.Equal(new Color32(0, 255, 0, 255), (Color32)GameLuaWrappers.CaptureScreenWithRect(new Rect(10, 10, 2, 2), Path.Combine(dir, "screen.png")).GetPixel(1, 1));
+            reread.LoadImage(File.ReadAllBytes(Path.Combine(dir, "screen.png")));
+            Assert.Equal(new Color32(0, 255, 0, 255), (Color32)reread.GetPixel(1, 1));
 
             RenderTexture rt = new RenderTexture(3, 3, 0);
             camera.targetTexture = rt;

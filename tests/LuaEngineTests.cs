@@ -71,7 +71,7 @@ namespace Game.Tests
             Object.Destroy(beh.gameObject);
             Player.Step();
             object[] result = Game.Call(module, "calls");
-            Assert.Equal("Awake,Start,FixedUpdate,Update,OnGUI,OnApplicationPause=true,OnDisable,OnEnable,FixedUpdate,Update,OnGUI,OnDisable,OnDestroy", result[0]);
+            Assert.Equal("Awake,OnEnable,Start,FixedUpdate,Update,OnGUI,OnApplicationPause=true,OnDisable,OnEnable,FixedUpdate,Update,OnGUI,OnDisable,OnDestroy", result[0]);
             Assert.Equal(true, result[1]);
             Assert.True(beh == null);
         }

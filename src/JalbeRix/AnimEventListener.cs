@@ -205,7 +205,12 @@ namespace JalbeRix
             evt.functionName = "OnAnimEvent";
             evt.stringParameter = animEventName;
             eventsMap[animEventName] = eventParam;
-            clip.AddEvent(evt);
+            // The clip keeps its events after RemoveEvent and is shared by every object using it,
+            // so an event it already holds is not added twice.
+            if (!Array.Exists(clip.events, e => e.stringParameter == animEventName && e.time == time))
+            {
+                clip.AddEvent(evt);
+            }
 
             return true;
         }

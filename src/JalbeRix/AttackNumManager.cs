@@ -59,6 +59,12 @@ namespace JalbeRix
 
         private void PlayComplete(AttackNum node)
         {
+            // A node whose animation ends after Destroy has no pool to go back to.
+            if (nodes == null)
+            {
+                node.Destroy();
+                return;
+            }
             nodes.Add(node);
         }
 

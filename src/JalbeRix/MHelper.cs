@@ -212,6 +212,7 @@ namespace JalbeRix
             CopyFile(fullFileName + ".manifest", tgtDir);
 
             AssetBundle bundle;
+            EncryptStream StreamFile = null;
             // isDes picks between decrypting the whole file in memory with Cryptor and reading it
             // through EncryptStream.
             if (isDes)
@@ -222,15 +223,19 @@ namespace JalbeRix
             }
             else
             {
-                EncryptStream StreamFile = new EncryptStream(tgtDir + "/" + infoFileName, FileMode.Open, FileAccess.Read, FileShare.None, 4096, false);
+                StreamFile = new EncryptStream(tgtDir + "/" + infoFileName, FileMode.Open, FileAccess.Read, FileShare.None, 4096, false);
                 bundle = AssetBundle.LoadFromStream(StreamFile);
-                StreamFile.Close();
             }
 
             // The root bundle's AssetBundleManifest lists every other bundle, so it is loaded only
             // to read that list and is unloaded before any copying starts.
             List<string> lst = new List<string>(bundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest").GetAllAssetBundles());
             bundle.Unload(true);
+            // A bundle loaded from a stream reads it until it is unloaded.
+            if (StreamFile != null)
+            {
+                StreamFile.Close();
+            }
             for (int i = 0; i < lst.Count; i++)
             {
                 string url = srcDis + "/" + lst[i];
@@ -282,7 +287,8 @@ namespace JalbeRix
             DirectoryInfo target = new DirectoryInfo(tgtDir);
             // Refuses a target inside the source, or the same folder, because the recursion would
             // otherwise keep copying into its own output.
-            if (target.FullName.StartsWith(source.FullName, StringComparison.CurrentCultureIgnoreCase))
+            string separator = Path.DirectorySeparatorChar.ToString();
+            if ((Path.TrimEndingDirectorySeparator(target.FullName) + separator).StartsWith(Path.TrimEndingDirectorySeparator(source.FullName) + separator, StringComparison.CurrentCultureIgnoreCase))
             {
                 return false;
             }
@@ -326,8 +332,9 @@ namespace JalbeRix
             Texture2D outtex = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, false);
             outtex.ReadPixels(rect, 0, 0);
             outtex.Apply();
-            outtex.EncodeToPNG();
-            GetRealPath(filepath);
+            byte[] bytes = outtex.EncodeToPNG();
+            string fullPath = GetRealPath(filepath);
+            File.WriteAllBytes(fullPath, bytes);
             return outtex;
         }
         public static Texture2D CaptureCamera(Camera camera,Rect rect, string filepath)
@@ -830,6 +837,7 @@ namespace JalbeRix
             texture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             texture.Apply();
             byte[] bytes = texture.EncodeToPNG();
+            GameObject.Destroy(texture);
             // path and filename are joined without a separator, so path must end with one; path
             // "shots/" and filename "a" give "shots/a.png".
             FileStream fs = new FileStream(path + filename + ".png", FileMode.Create, FileAccess.Write);

@@ -40,7 +40,10 @@ namespace JalbeRix
         {
             for (int i = 0; i < _particles.Length; i++)
             {
-                return _particles[i].isPlaying;
+                if (_particles[i].isPlaying)
+                {
+                    return true;
+                }
             }
             return false;
         }

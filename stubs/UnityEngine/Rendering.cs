@@ -305,13 +305,18 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+
+        public AnimationEvent[] events
+        {
+            get { return eventList.ToArray(); }
+        }
 
         public float length;
 
         public void AddEvent(AnimationEvent evt)
         {
-            events.Add(evt);
+            eventList.Add(evt);
         }
     }
 
