@@ -58,9 +58,9 @@ public class GameMgr : MonoBehaviour {
 
    void Update()
    {
+       sTime = Time.time;
        // The managers tick before the queued main-thread callbacks, so callbacks queued this frame
        // see state that has already been updated.
-       sTime = Time.time;
        JalbeRix.JalbeRixEntry.Update(Time.deltaTime, Time.unscaledDeltaTime);
        ThreadUtilUpdate(Time.deltaTime);
        Input.GetKeyDown(KeyCode.Return);
