@@ -14,7 +14,7 @@ public class GameMgr : MonoBehaviour {
    private static float sTime;
    public static int sMaxThreads = 4;
    public static GameMgr Instance { get { return _instance; } }
-	public LuaEngine GetLuaEnginey()
+	public LuaEngine GetLuaEngine()
 	{
 		return _luaEngine;
 	}

@@ -9,7 +9,7 @@ namespace JalbeRix
         /// <summary>
         /// Inflates the zlib body of a compressed game packet in place; the sub-head bytes before it stay.
         /// </summary>
-        public static void DepressGameBuff(NetWorkPacket packet)
+        public static void DecompressGameBuff(NetWorkPacket packet)
         {
             byte[] data = packet.Stream.ToArray();
             int start = packet.SubHeadLength;

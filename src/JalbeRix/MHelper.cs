@@ -32,7 +32,7 @@ namespace JalbeRix
 
         public static void ReStart()
         {
-            GameMgr.Instance.GetLuaEnginey().ClearAndReStart();
+            GameMgr.Instance.GetLuaEngine().ClearAndReStart();
         }
 
         public static void ReLoadProto()
@@ -50,7 +50,7 @@ namespace JalbeRix
         public static void DisConnectServer(byte channel)
         {
             NetWorkManager manager = JalbeRixEntry.GetManager<NetWorkManager>();
-            manager.DestoryNetWorkChannel(channel);
+            manager.DestroyNetWorkChannel(channel);
         }
 
         public static NetWorkLuaHandler BindNetWorkHandler(LuaTable handle)

@@ -28,7 +28,7 @@ namespace JalbeRix
             _Params.Add(param);
         }
 
-        public void ParaeUInt64(ulong key)
+        public void ParseUInt64(ulong key)
         {
             _Params.Clear();
             int count = (int)(key & 0xff);

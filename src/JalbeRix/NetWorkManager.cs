@@ -29,11 +29,11 @@ namespace JalbeRix
 
         public void CreateNetWorkChannelAndConnect(string ip, int port, byte channel)
         {
-            DestoryNetWorkChannel(channel);
+            DestroyNetWorkChannel(channel);
             _Channels[channel] = new NetWorkChannel(ip, port);
         }
 
-        public void DestoryNetWorkChannel(byte channel)
+        public void DestroyNetWorkChannel(byte channel)
         {
             NetWorkChannel old;
             if (_Channels.TryGetValue(channel, out old))
@@ -100,7 +100,7 @@ namespace JalbeRix
         {
             foreach (byte channel in new List<byte>(_Channels.Keys))
             {
-                DestoryNetWorkChannel(channel);
+                DestroyNetWorkChannel(channel);
             }
         }
 

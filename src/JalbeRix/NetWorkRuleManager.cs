@@ -25,7 +25,7 @@ namespace JalbeRix
         /// </summary>
         private ulong _GameHead;
         /// <summary>
-        /// Like _GameHead, but bodies pass through JalbeRixUtils.DepressGameBuff before reading.
+        /// Like _GameHead, but bodies pass through JalbeRixUtils.DecompressGameBuff before reading.
         /// </summary>
         private ulong _GameCompHead;
         /// <summary>
@@ -416,7 +416,7 @@ namespace JalbeRix
                 return false;
             }
             // Filled before the lookup so the error log can show the fields.
-            packet.Head.ParaeUInt64(head);
+            packet.Head.ParseUInt64(head);
             NetWorkRule rule = null;
             ///查找协议规则
             if (!_DicRuls.TryGetValue(head, out rule))
@@ -572,7 +572,7 @@ namespace JalbeRix
             if (isComp)
             {
                 // Decompression runs before the rewind so reading starts at the unpacked body.
-                JalbeRixUtils.DepressGameBuff(packet);
+                JalbeRixUtils.DecompressGameBuff(packet);
             }
             packet.ResetRead();
             handle.RecvBuffer.Reset(packet.Stream);
