@@ -67,9 +67,9 @@ namespace Game.Tests
             Game.Boot();
             Animator animator = AnimatedObject(out AnimEventListener listener);
             List<string> fired = new List<string>();
-            Assert.True(listener.AddEvent1("run", 0.05f, () => fired.Add("void")));
-            Assert.True(listener.AddEvent2("run", 0.1f, arg => fired.Add("object " + arg), "x"));
-            Assert.False(listener.AddEvent1("fly", 0.1f, () => fired.Add("never")));
+            Assert.True(listener.AddEvent("run", 0.05f, () => fired.Add("void")));
+            Assert.True(listener.AddEvent("run", 0.1f, arg => fired.Add("object " + arg), "x"));
+            Assert.False(listener.AddEvent("fly", 0.1f, () => fired.Add("never")));
             Assert.True(Game.Logged("not found animation clip #fly# on GameObject #hero#"));
 
             float[] at = Play(animator, fired, 0.4f);
@@ -82,7 +82,7 @@ namespace Game.Tests
             listener.RemoveEvent("run");
             Play(animator, fired, 0.2f);
             Assert.Empty(fired);
-            Assert.True(listener.AddEvent1("run", 0.05f, () => fired.Add("again")));
+            Assert.True(listener.AddEvent("run", 0.05f, () => fired.Add("again")));
             Play(animator, fired, 0.2f);
             Assert.Equal(new[] { "again" }, fired);
         }

@@ -130,7 +130,7 @@ namespace JalbeRix
         /// <param name="time">播放到的时间点</param>
         /// <param name="callback">回调</param>
         /// <returns>true 添加成功 false 添加失败</returns>
-        public bool AddEvent1(string animName, float time, VoidDelegate callback)
+        public bool AddEvent(string animName, float time, VoidDelegate callback)
         {
             string animEventName = animName;
             AnimEvent evt = null;
@@ -157,7 +157,7 @@ namespace JalbeRix
         /// <param name="callback">回调函数</param>
         /// <param name="arg0">回调参数</param>
         /// <returns></returns>
-        public bool AddEvent2(string animName, float time, ObjectDelegate callback, object arg0)
+        public bool AddEvent(string animName, float time, ObjectDelegate callback, object arg0)
         {
             string animEventName = GetAnimEventName(animName, time, arg0);
             if (string.IsNullOrEmpty(animEventName))
