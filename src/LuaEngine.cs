@@ -12,7 +12,7 @@ public class LuaEngine : LuaClient
     string srcPath = "";
     int bundleCount = int.MaxValue;
     bool isCanReadWritePath;
-    AssetBundle win;
+    AssetBundle manifestBundle;
 	protected override LuaFileUtils InitLoader()
 	{
 		return new LuaResLoader();
@@ -106,9 +106,9 @@ public class LuaEngine : LuaClient
             yield return bundleLoadRequest;
             luaBundle = bundleLoadRequest.assetBundle;
         }
-        // The manifest bundle is kept in win until every child bundle has finished, then it is
+        // The manifest bundle is kept until every child bundle has finished, then it is
         // unloaded.
-        win = luaBundle;
+        manifestBundle = luaBundle;
         List<string> luafiles = new List<string>(((AssetBundleManifest)luaBundle.LoadAsset("AssetBundleManifest")).GetAllAssetBundles());
         // This count is the completion counter: each CoLoadBundle decrements it, and LoadFinished
         // waits for it to reach 0.
@@ -117,19 +117,19 @@ public class LuaEngine : LuaClient
         {
             string luafile = luafiles[i];
             string realPath = Application.streamingAssetsPath.Replace("\\", "/") + "/" + "bundles";
-            bool isCutrPath = true;
+            bool isStreamFile = true;
             // The source is chosen per file, so a partial persistent copy mixes with streaming
             // assets.
             if (isCanReadWritePath && File.Exists(Application.persistentDataPath.Replace("\\", "/") + "/" + "bundles" + "/" + "luaScript/" + luafile))
             {
-                isCutrPath = false;
+                isStreamFile = false;
                 realPath = Application.persistentDataPath.Replace("\\", "/") + "/" + "bundles";
             }
             string path = realPath + "/" + "luaScript" + "/" + luafile;
             string name = Path.GetFileNameWithoutExtension(luafile);
             // All bundles are started at once and load concurrently. Their order is not
             // guaranteed.
-            StartCoroutine(CoLoadBundle(name, path, isCutrPath));
+            StartCoroutine(CoLoadBundle(name, path, isStreamFile));
         }
         yield return StartCoroutine(LoadFinished());
     }
@@ -169,7 +169,7 @@ public class LuaEngine : LuaClient
             yield return null;
         }
         luaState.AddSearchPath(Application.dataPath + "/" + "temp" + "/" + "Lua");
-        win.Unload(true);
+        manifestBundle.Unload(true);
         OnLoadFinished();
     }
 
