@@ -241,7 +241,7 @@ namespace JalbeRix
                             // 0x0102030000000003 and parentHead is 0x0102000000000002.
                             head |= Convert.ToUInt64(rulemapString.Length);
                             parentHead |= Convert.ToUInt64(rulemapString.Length - 1);
-                            string[] subheadnames = new string[Convert.ToInt32(rulemapString.Length)];
+                            string[] subheadnames = new string[rulemapString.Length];
                             for (int j = 0; j < rulemapString.Length; j++)
                             {
                                 var subheadline = rulemapString[j].Split('=');
@@ -263,7 +263,7 @@ namespace JalbeRix
                             // Rules with more than three fields flag their parent, so ReadPacket
                             // reads one more sub-head byte. The parent line must come earlier,
                             // since it is looked up now.
-                            if (rulemapString.Length > 3)
+                            if (rulemapString.Length > NetWorkPacket.WireHeadCount)
                             {
                                 NetWorkRule parentRule = null;
                                 if (_DicRuls.TryGetValue(parentHead, out parentRule))

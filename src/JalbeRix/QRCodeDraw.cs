@@ -12,9 +12,8 @@ public static class QRCodeDraw
         // The size arguments are overridden; the texture is always 256 by 256.
         width = 256;
         height = 256;
-        EncodingOptions options = null;
         BarcodeWriter writer = new BarcodeWriter();
-        options = new EncodingOptions
+        EncodingOptions options = new EncodingOptions
         {
             Width = width,
             Height = height,
